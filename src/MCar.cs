@@ -4,13 +4,6 @@
 
 using UnityEngine;
 
-	
-public enum JWheelDrive
-		{
-			Front,
-			Back,
-			All
-		}
 /// <summary>
 /// Drives one kart, either from player input or by following waypoints, and tracks its checkpoints,
 /// laps and finish.
@@ -295,8 +288,10 @@ private Quaternion startRot = new Quaternion(0.0F,0.0F,0.0F,0.0F);
 		
 		private void Update(){
 			if(Input.GetKeyDown("page up")){
+				ShiftUp();
 			}
 			if(Input.GetKeyDown("page down")){
+				ShiftDown();
 			}
 // Bottom-right quarter accelerates and bottom-left reverses. A touch in the upper half leaves the
 // last throttle value in place.

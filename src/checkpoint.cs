@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a checkpoint trigger; MCar.OnTriggerEnter counts only colliders that carry it.
+/// </summary>
+public class checkpoint : MonoBehaviour {
+}
