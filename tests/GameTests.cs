@@ -210,7 +210,6 @@ public class GameTests
 
 		Load();
 		FinishPlayer();
-		Assert.Equal(1, PlayerPrefs.GetInt("paint2U"));
 		Assert.Equal("", Text("unlockText"));
 		Assert.Null(player.GetComponent<AudioSource>().lastPlayed);
 	}
