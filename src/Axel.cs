@@ -24,7 +24,8 @@ private float height = .2F;
    heightDif = LWheel.localPosition.y - RWheel.localPosition.y;
    
    
-   // Each unit of left-minus-right height adds 9 degrees of yaw; 0.1 gives 0.9 degrees.
-   transform.localRotation = Quaternion.AngleAxis(heightDif*9 +90, Vector3.up) * Quaternion.AngleAxis(90 , Vector3.forward);
+   // Each unit of left-minus-right height tilts the axle 9 degrees about the forward axis,
+   // raising its left end; 0.1 gives 0.9 degrees.
+   transform.localRotation = Quaternion.AngleAxis(-heightDif*9, Vector3.forward) * Quaternion.AngleAxis(90, Vector3.up) * Quaternion.AngleAxis(90 , Vector3.forward);
 	}
 }

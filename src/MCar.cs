@@ -707,7 +707,7 @@ guiTextMid.text = timeString + "\n" + lapString;
 					curCheckpoint = 0;
 					lap += 1;
 					lapTime = Time.time;
-					if(lap > rc.numLaps){
+					if(lap == rc.numLaps + 1){
 					// A slot reading zero is free. Each finisher writes its total race time into
 					// the next slot.
 					if(rc.endTimes[rc.tDone] == 0.0F){

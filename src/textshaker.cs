@@ -17,8 +17,8 @@ public class textshaker : MonoBehaviour
 		// returning to zero; at shakeAmount 10 each frame adds under 10 degrees per second.
 		base.transform.Rotate(new Vector3(0f, 0f, x * Time.deltaTime));
 		// Pulse adds ±1/scaleAmount to the starting scale: 8 gives ±0.125; zero divides to
-		// infinity. Z is forced to 1, ignoring sz.
-		base.transform.localScale = new Vector3(this.sx + (Mathf.Sin(Time.time * 4f + this.scaleOffset) / this.scaleAmount), this.sy + (Mathf.Sin(Time.time * 4f + this.scaleOffset) / this.scaleAmount), 1f);
+		// infinity. Z keeps its starting scale.
+		base.transform.localScale = new Vector3(this.sx + (Mathf.Sin(Time.time * 4f + this.scaleOffset) / this.scaleAmount), this.sy + (Mathf.Sin(Time.time * 4f + this.scaleOffset) / this.scaleAmount), this.sz);
 	}
 
 	private float sx;

@@ -200,6 +200,20 @@ public class GameTests
 	}
 
 	[Fact]
+	public void Finish_AKartThatLapsAgainIsNotRecordedAgain()
+	{
+		Run(3.1F);
+		MCar kart = Game.karts[1];
+		kart.lap = rc.numLaps;
+		for (int i = 0; i < 2; i++)
+		{
+			kart.curCheckpoint = 7;
+			kart.gameObject.SendMessage("OnTriggerEnter", Checkpoint(7));
+		}
+		Assert.Equal(1, rc.tDone);
+	}
+
+	[Fact]
 	public void Unlocks_SavedOnceWithThePrompt()
 	{
 		FinishPlayer();
@@ -295,15 +309,17 @@ public class GameTests
 	}
 
 	[Fact]
-	public void Axle_AtTheWheelsMeanHeight_TurnedByTheirDifference()
+	public void Axle_AtTheWheelsMeanHeight_TiltedByTheirDifference()
 	{
 		Transform axle = player.transform.FindChild("axle");
 		player.wheelFL.localPosition = new Vector3(-0.6F, 0.35F, 0.8F);
 		axle.gameObject.SendMessage("FixedUpdate");
 		Assert.Equal(0.3F, axle.localPosition.y, 4);
 		Assert.Equal(0.8F, axle.localPosition.z, 4);
-		// 0.1 higher on the left turns it 0.9 degrees.
-		Assert.Equal(Math.Sin(0.9 * Math.PI / 180), (axle.localRotation * Vector3.up).x, 4);
+		// 0.1 higher on the left tilts it 0.9 degrees down to the right, with no yaw.
+		Vector3 across = axle.localRotation * Vector3.forward;
+		Assert.Equal(-Math.Sin(0.9 * Math.PI / 180), across.y, 4);
+		Assert.Equal(0, across.z, 4);
 	}
 
 	[Fact]
