@@ -26,7 +26,7 @@ private string timeString;
 private float wrongTime;
 public Renderer brakeLightL;
 public Renderer brakeLightR;
-private float throttle;
+private float touchThrottle;
 public float abrake;
 public float asteer;
 private GameObject camera;
@@ -239,12 +239,12 @@ private Quaternion startRot = new Quaternion(0.0F,0.0F,0.0F,0.0F);
 			
 			wheels = new WheelData[4];
 			// The front pair is driven for Front or All, and the rear pair for Back or All.
-			bool hasMotor = (wheelDrive==JWheelDrive.Front||wheelDrive==JWheelDrive.All);
-			bool hasSteering = (wheelDrive==JWheelDrive.Back||wheelDrive==JWheelDrive.All);
-			wheels[0] = SetWheelParams(wheelFR, maxSteerAngle, hasMotor);
-			wheels[1] = SetWheelParams(wheelFL, maxSteerAngle, hasMotor);
-			wheels[2] = SetWheelParams(wheelBR, 0.0f, hasSteering);
-			wheels[3] = SetWheelParams(wheelBL, 0.0f, hasSteering);
+			bool frontDrive = (wheelDrive==JWheelDrive.Front||wheelDrive==JWheelDrive.All);
+			bool backDrive = (wheelDrive==JWheelDrive.Back||wheelDrive==JWheelDrive.All);
+			wheels[0] = SetWheelParams(wheelFR, maxSteerAngle, frontDrive);
+			wheels[1] = SetWheelParams(wheelFL, maxSteerAngle, frontDrive);
+			wheels[2] = SetWheelParams(wheelBR, 0.0f, backDrive);
+			wheels[3] = SetWheelParams(wheelBL, 0.0f, backDrive);
 			
 			
 			foreach(WheelData data in wheels)
@@ -299,13 +299,13 @@ if(Input.touchCount>0){
 	Vector2 touchPos = Input.GetTouch(0).position;
 	
 	if(touchPos.x >= Screen.width/2 && touchPos.y < Screen.height/2){
-		throttle = 1;
+		touchThrottle = 1;
 	} else if (touchPos.y < Screen.height/2){
-	throttle = -1;
+	touchThrottle = -1;
 	}
 	
 } else {
-	throttle = 0;	
+	touchThrottle = 0;	
 }
 			// lap time 
 		timeSpan = Time.time - startTime;
@@ -383,8 +383,7 @@ guiTextMid.text = timeString + "\n" + lapString;
 		{
 			float delta = Time.fixedDeltaTime;
 			float steer = 0.0f;
-			// This local shadows the field. The field only holds the touch input, which is added
-			// to the axis below.
+			// touchThrottle only holds the touch input, which is added to the axis below.
 			float throttle = 0.0f;
 			bool brake = false;
 
@@ -402,7 +401,7 @@ guiTextMid.text = timeString + "\n" + lapString;
 			}
 				// The touch value is added to the axis after the steering clamp, so this sum can
 				// reach 2 or -2.
-				throttle = Input.GetAxis("Vertical") + this.throttle;
+				throttle = Input.GetAxis("Vertical") + this.touchThrottle;
 				brake = Input.GetButton("Jump");
 			}
 		}
@@ -477,7 +476,7 @@ guiTextMid.text = timeString + "\n" + lapString;
 				if(!canGo){
 			throttle = 0;
 			// The field is cleared as well so a touch held before the start cannot carry over.
-			this.throttle = 0;
+			this.touchThrottle = 0;
 			}
 			// automatic gear up/down
 			if(automatic && currentGear == 1 && throttle < 0.0f)
@@ -518,7 +517,7 @@ guiTextMid.text = timeString + "\n" + lapString;
 
 			// The lights follow only touch throttle and AI abrake. Keyboard braking does not light
 			// them.
-			if(this.throttle < 0 || this.abrake < 0){
+			if(this.touchThrottle < 0 || this.abrake < 0){
 				brakeLightL.enabled = true;
 				brakeLightR.enabled = true;
 				
@@ -670,11 +669,11 @@ guiTextMid.text = timeString + "\n" + lapString;
 			{		
 				// Pitch rises from 1 at idleRPM to 3 at shiftUpRPM. At 1500 RPM with the defaults
 				// it is 2.
-				float velocity = Mathf.Clamp(1.0f + ((motorRPM - idleRPM) / (shiftUpRPM - idleRPM) * 2), 1.0f, 3.0f);
+				float pitch = Mathf.Clamp(1.0f + ((motorRPM - idleRPM) / (shiftUpRPM - idleRPM) * 2), 1.0f, 3.0f);
 				
 				
 				
-				audioSource.pitch = velocity;
+				audioSource.pitch = pitch;
 				float rpmThreshold = 0;
 				// motorRPM is never negative, so this branch always runs.
 				if(this.motorRPM >= rpmThreshold)
@@ -891,7 +890,7 @@ guiTextMid.text = timeString + "\n" + lapString;
 		private void resetCar(){
 			transform.position = startPos;
 			transform.rotation = startRot;
-			throttle = 0;
+			touchThrottle = 0;
 			Debug.Log("reset car");
 			
 		}
@@ -903,14 +902,14 @@ guiTextMid.text = timeString + "\n" + lapString;
 		
 		bool groundedL = WheelFL.GetGroundHit(out hit);
 		if(groundedL){
-			Vector3 wheelFLWorldSpace = WheelFL.transform.InverseTransformPoint(hit.point);
-			travelL = (- wheelFLWorldSpace.y - WheelFL.radius) / WheelFL.suspensionDistance;
+			Vector3 wheelFLLocalSpace = WheelFL.transform.InverseTransformPoint(hit.point);
+			travelL = (- wheelFLLocalSpace.y - WheelFL.radius) / WheelFL.suspensionDistance;
 		}
 		
 		bool groundedR = WheelFR.GetGroundHit(out hit);
 		if(groundedR){
-			Vector3 wheelFRWorldSpace = WheelFR.transform.InverseTransformPoint(hit.point);
-			travelR = (- wheelFRWorldSpace.y - WheelFR.radius) / WheelFR.suspensionDistance;
+			Vector3 wheelFRLocalSpace = WheelFR.transform.InverseTransformPoint(hit.point);
+			travelR = (- wheelFRLocalSpace.y - WheelFR.radius) / WheelFR.suspensionDistance;
 		}
 		
 		// Travel is the fraction of suspension extension, and an airborne wheel counts as fully
@@ -931,15 +930,15 @@ guiTextMid.text = timeString + "\n" + lapString;
 		bool groundedL2 = WheelBL.GetGroundHit(out hit);
 		
 		if(groundedL2){
-			Vector3 wheelFLWorldSpace = WheelBL.transform.InverseTransformPoint(hit.point);
-			travelL2 = (- wheelFLWorldSpace.y - WheelBL.radius) / WheelBL.suspensionDistance;
+			Vector3 wheelBLLocalSpace = WheelBL.transform.InverseTransformPoint(hit.point);
+			travelL2 = (- wheelBLLocalSpace.y - WheelBL.radius) / WheelBL.suspensionDistance;
 		}
 		
 		bool groundedR2 = WheelBR.GetGroundHit(out hit);
 		
 		if(groundedR2){
-			Vector3 wheelFLWorldSpace = WheelBR.transform.InverseTransformPoint(hit.point);
-			travelR2 = (- wheelFLWorldSpace.y - WheelBR.radius) / WheelBR.suspensionDistance;
+			Vector3 wheelBRLocalSpace = WheelBR.transform.InverseTransformPoint(hit.point);
+			travelR2 = (- wheelBRLocalSpace.y - WheelBR.radius) / WheelBR.suspensionDistance;
 		}
 		
 		var antiRollForce2 = (travelL2 - travelR2) * AntiRoll;
