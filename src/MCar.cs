@@ -230,7 +230,7 @@ private Quaternion startRot = new Quaternion(0.0F,0.0F,0.0F,0.0F);
 			
 			startTime = Time.time;
 			lapTime = Time.time;
-			numbaLaps = GameObject.Find("raceController").GetComponent<raceController>().numLaps;
+			numbaLaps = rc.numLaps;
 			
 			startPos = transform.position;
 			startRot = transform.rotation;
@@ -610,7 +610,7 @@ guiTextMid.text = timeString + "\n" + lapString;
 			// calculate final RPM and then torque according to gears and engine efficiency
 			if(motorizedWheels > 1)
 			{
-				rpm = rpm / (float)motorizedWheels;
+				rpm = rpm / motorizedWheels;
 			}
 			
 			// update engine efficiency, just a calculated property
@@ -654,8 +654,7 @@ guiTextMid.text = timeString + "\n" + lapString;
 					}
 					else
 					{
-						float curTorque = w.motorTorque;
-						w.motorTorque = curTorque * 0.9f + newTorque * 0.1f;						
+						w.motorTorque = w.motorTorque * 0.9f + newTorque * 0.1f;						
 					}				
 				}
 
@@ -747,8 +746,7 @@ guiTextMid.text = timeString + "\n" + lapString;
 		
 		private void OnCollisionEnter(Collision collision){
 			if(controllable){
-				Vector3 col = collision.relativeVelocity;
-				if(col.magnitude > 1.5F){
+				if(collision.relativeVelocity.magnitude > 1.5F){
 					audioSource.PlayOneShot(impact, 100.0F * collision.relativeVelocity.magnitude);
 				}
 			}
@@ -775,7 +773,6 @@ guiTextMid.text = timeString + "\n" + lapString;
 			return result;
 		}
 		private void finishedRace(){
-			raceController rcs = GameObject.Find ("raceController").GetComponent<raceController>();
 			GameObject.Find ("Lap").renderer.enabled = false;
 			GameObject.Find ("pauseButton").renderer.enabled = false;
 			GameObject.Find ("pedalBrake").renderer.enabled = false;
@@ -790,7 +787,7 @@ guiTextMid.text = timeString + "\n" + lapString;
 			GameObject.Find ("pContinue").collider.enabled = true;
 			
 			
-			switch (rcs.playerPos){
+			switch (rc.playerPos){
 				case 1:
 					GameObject.Find ("finishPlace").GetComponent<TextMesh>().text = "1st place!";
 					break;
@@ -810,10 +807,10 @@ guiTextMid.text = timeString + "\n" + lapString;
 			//add the lil scoreboard
 			for(int i=0;i<4;i++){
 				// The results are appended to the existing text, one line per finisher.
-				GameObject.Find ("finishText").GetComponent<TextMesh>().text += rcs.endNames[i] + " - ";
-					int curMins = (int)Mathf.Floor(rcs.endTimes[i] / 60);
-					int curSecs = (int)Mathf.Floor(rcs.endTimes[i]) % 60;
-					int curMili = (int)Mathf.Floor((rcs.endTimes[i] - Mathf.Floor(rcs.endTimes[i])) * 100);
+				GameObject.Find ("finishText").GetComponent<TextMesh>().text += rc.endNames[i] + " - ";
+					int curMins = (int)Mathf.Floor(rc.endTimes[i] / 60);
+					int curSecs = (int)Mathf.Floor(rc.endTimes[i]) % 60;
+					int curMili = (int)Mathf.Floor((rc.endTimes[i] - Mathf.Floor(rc.endTimes[i])) * 100);
 				GameObject.Find ("finishText").GetComponent<TextMesh>().text += string.Format("{0:00}:{1:00}:{2:00}", curMins, curSecs, curMili) + "\n";
 			}
 			
@@ -825,52 +822,52 @@ guiTextMid.text = timeString + "\n" + lapString;
 			if(Application.loadedLevelName == "realtrack1"){
 				// A top-two finish unlocks the next track and first place unlocks a paint job.
 				// Each unlock fires only once, because a stored 1 blocks it.
-				if(rcs.playerPos <= 2 && PlayerPrefs.GetInt ("level2U") != 1){
+				if(rc.playerPos <= 2 && PlayerPrefs.GetInt ("level2U") != 1){
 					PlayerPrefs.SetInt("level2U", 1);
 					prompt += "Pine Hill";
 				}
-				if(rcs.playerPos == 1 && PlayerPrefs.GetInt ("paint2U") != 1){
+				if(rc.playerPos == 1 && PlayerPrefs.GetInt ("paint2U") != 1){
 					// Joins two unlocks from the same race into one message.
 					if(prompt != "Unlocked "){prompt += " & ";}
 					PlayerPrefs.SetInt("paint2U", 1);
 					prompt += "Shark Bite";
 				}
 			} else if(Application.loadedLevelName == "realtrack2"){
-				if(rcs.playerPos <= 2 && PlayerPrefs.GetInt ("level3U") != 1){
+				if(rc.playerPos <= 2 && PlayerPrefs.GetInt ("level3U") != 1){
 					PlayerPrefs.SetInt("level3U", 1);
 					prompt += "Snowdrift Valley";
 				}
-				if(rcs.playerPos == 1 && PlayerPrefs.GetInt ("paint3U") != 1){
+				if(rc.playerPos == 1 && PlayerPrefs.GetInt ("paint3U") != 1){
 					if(prompt != "Unlocked "){prompt += " & ";}
 					PlayerPrefs.SetInt("paint3U", 1);
 					prompt += "Bonecrusher";
 				}
 			} else if(Application.loadedLevelName == "realtrack3"){
-				if(rcs.playerPos <= 2 && PlayerPrefs.GetInt ("level4U") != 1){
+				if(rc.playerPos <= 2 && PlayerPrefs.GetInt ("level4U") != 1){
 					PlayerPrefs.SetInt("level4U", 1);
 					prompt += "Figure Eight Arena";
 				}
-				if(rcs.playerPos == 1 && PlayerPrefs.GetInt ("paint4U") != 1){
+				if(rc.playerPos == 1 && PlayerPrefs.GetInt ("paint4U") != 1){
 					if(prompt != "Unlocked "){prompt += " & ";}
 					PlayerPrefs.SetInt("paint4U", 1);
 					prompt += "Classified";
 				}
 			} else if (Application.loadedLevelName == "realtrack4"){
-				if(rcs.playerPos <= 2 && PlayerPrefs.GetInt ("level5U") != 1){
+				if(rc.playerPos <= 2 && PlayerPrefs.GetInt ("level5U") != 1){
 					PlayerPrefs.SetInt("level5U", 1);
 					prompt += "Timber Trail";
 				}
-				if(rcs.playerPos == 1 && PlayerPrefs.GetInt ("paint5U") != 1){
+				if(rc.playerPos == 1 && PlayerPrefs.GetInt ("paint5U") != 1){
 					if(prompt != "Unlocked "){prompt += " & ";}
 					PlayerPrefs.SetInt("paint5U", 1);
 					prompt += "Predator";
 				}
 			} else if (Application.loadedLevelName == "realtrack5"){
-				if(rcs.playerPos <= 2 && PlayerPrefs.GetInt ("level6U") != 1){
+				if(rc.playerPos <= 2 && PlayerPrefs.GetInt ("level6U") != 1){
 					PlayerPrefs.SetInt("level6U", 1);
 					prompt += "Frozen Summit";
 				}
-				if(rcs.playerPos == 1 && PlayerPrefs.GetInt ("paint6U") != 1){
+				if(rc.playerPos == 1 && PlayerPrefs.GetInt ("paint6U") != 1){
 					if(prompt != "Unlocked "){prompt += " & ";}
 					PlayerPrefs.SetInt("paint6U", 1);
 					prompt += "The Big Cheese";
